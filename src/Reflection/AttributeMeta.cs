@@ -1,0 +1,15 @@
+using System;
+using System.Web;
+
+namespace Sparrow.Reflection
+{
+    public class AttributeMeta
+    {
+        /// <summary>
+        /// Typed as object, so null or any value is accepted here.
+        /// </summary>
+        public object Attribute { get; set; }
+
+        public bool IsInherit { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sparrow.Web.Mvc
+{
+    /// <summary>
+    /// Declares no members and holds no state.
+    /// </summary>
+    public class Loader
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sparrow.Web
+{
+    /// <summary>
+    /// Declared without members; nothing here loads styles.
+    /// </summary>
+    class StyleLoader
+    {
+    }
+}
