@@ -36,5 +36,16 @@ namespace Sparrow
                 return AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
             }
         }
+
+        /// <summary>
+        /// The start of every root router's Url, from the appSettings key "RootRouter".
+        /// </summary>
+        public static string RootRouter
+        {
+            get
+            {
+                return System.Configuration.ConfigurationManager.AppSettings["RootRouter"];
+            }
+        }
     }
 }

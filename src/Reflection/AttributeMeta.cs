@@ -3,7 +3,7 @@ using System.Web;
 
 namespace Sparrow.Reflection
 {
-    public class AttributeMeta
+    public class AttributeMetadata
     {
         /// <summary>
         /// Typed as object, so null or any value is accepted here.

@@ -142,7 +142,7 @@ namespace Sparrow.Web.Router
                 if (ParentRouter != null)
                     return ParentRouter.Url + "/" + Name;
 
-                return Configration.RootRouter + HttpUtility.UrlEncode(this.Name);
+                return Configuration.RootRouter + HttpUtility.UrlEncode(this.Name);
             }
         }
 
@@ -162,11 +162,11 @@ namespace Sparrow.Web.Router
 
             if (ParentRouter != null && ParentRouter.Modules.Any(i => i.Name == action.Name)) return ParentRouter;
 
-            result = ChildRouters.Where(i => i.Modules.Any(v => v.Name == action.Name))
+            result = ChildRouters.AsEnumerable().Where(i => i.Modules.Any(v => v.Name == action.Name))
                 .OrderByDescending(i => i.Sequence).FirstOrDefault();
             if (result != null) return result;
 
-            result = SiblingRouters.Where(i => i.Modules.Any(v => v.Name == action.Name))
+            result = SiblingRouters.AsEnumerable().Where(i => i.Modules.Any(v => v.Name == action.Name))
                 .OrderByDescending(i => i.Sequence).FirstOrDefault();
             if (result != null) return result;
 

@@ -391,4 +391,21 @@ namespace Sparrow.Web.Router.Providers
 			}
 		}
 	}
+	
+    	/// <summary>
+    	/// A jump from one router to a target router for a module name; the three columns together
+    	/// are the key.
+    	/// </summary>
+    	[global::System.Data.Linq.Mapping.TableAttribute(Name="dbo.JumpableRouters")]
+	public class JumpableRouter
+	{
+    		[global::System.Data.Linq.Mapping.ColumnAttribute(DbType="VarChar(50) NOT NULL", CanBeNull=false, IsPrimaryKey=true)]
+		public string RouterId { get; set; }
+		
+    		[global::System.Data.Linq.Mapping.ColumnAttribute(DbType="VarChar(50) NOT NULL", CanBeNull=false, IsPrimaryKey=true)]
+		public string RouterModuleName { get; set; }
+		
+    		[global::System.Data.Linq.Mapping.ColumnAttribute(DbType="VarChar(50) NOT NULL", CanBeNull=false, IsPrimaryKey=true)]
+		public string TargetRouterId { get; set; }
+	}
 }
