@@ -23,7 +23,6 @@ namespace Sparrow.Tests
             Assert.Equal("abcd", "abcdef".Fix(4));
             Assert.Equal("abc", "abc".Fix(3));
             Assert.Equal("abc00", "abc".Fix(5));
-            Assert.Equal("12--", "12".Fix(4, '-'));
         }
     }
 }

@@ -1,8 +1,8 @@
 // A stand-in for SQL Server, for the tests and the example only: it accepts SqlClient connections
 // on 127.0.0.1 (TDS 7.4, no TLS, any login) and runs each statement on an in-memory SQLite database
 // through Microsoft.Data.Sqlite, so every result comes from SQLite. It knows only what SqlClient
-// and LINQ to SQL use here: SQL batches, sp_executesql with int and string parameters,
-// transactions, and results of int and string columns.
+// and LINQ to SQL use here: SQL batches, sp_executesql with int and string parameters (strings up
+// to 4000 characters), transactions, and results of int and string columns.
 // Usage: dotnet SqlServer.dll PORT [SCRIPT.sql ...]; each script runs once at start.
 using System.Net;
 using System.Net.Sockets;
@@ -66,7 +66,8 @@ class TdsSession
             for (; end < rest.Length; end++)
             {
                 if (rest[end] == '(') depth++;
-                else if ((rest[end] == ')' || rest[end] == ';') && depth-- == 0) break;
+                else if (rest[end] == ')' && depth-- == 0) break;
+                else if (rest[end] == ';' && depth == 0) break;
             }
             sql = sql.Substring(0, top.Index) + rest.Substring(0, end) + " LIMIT " + top.Groups[1].Value + " " + rest.Substring(end);
         }
@@ -84,14 +85,22 @@ class TdsSession
                 while (true)
                 {
                     var (type, message) = Receive();
-                    switch (type)
+                    try
                     {
-                        case 0x12: PreLogin(); break;
-                        case 0x10: Login(); break;
-                        case 0x01: Run(Encoding.Unicode.GetString(message[AllHeaders(message)..]), new List<SqliteParameter>(), false); break;
-                        case 0x03: Rpc(message); break;
-                        case 0x0E: Transaction(message); break;
-                        default: Done(0xFD, 0x20, 0, 0); break;
+                        switch (type)
+                        {
+                            case 0x12: PreLogin(); break;
+                            case 0x10: Login(); break;
+                            case 0x01: Run(Encoding.Unicode.GetString(message[AllHeaders(message)..]), new List<SqliteParameter>(), false); break;
+                            case 0x03: Rpc(message); break;
+                            case 0x0E: Transaction(message); break;
+                            default: Done(0xFD, 0x20, 0, 0); break;
+                        }
+                    }
+                    catch (NotSupportedException e)
+                    {
+                        Error(e.Message);
+                        Done(0xFD, DoneError, 0, 0);
                     }
                     Send();
                 }
@@ -122,7 +131,7 @@ class TdsSession
         output.SetLength(0);
         lastDone = -1;
         byte packet = 1;
-        for (var offset = 0; offset < data.Length || offset == 0; offset += 4088)
+        for (var offset = 0; ; offset += 4088)
         {
             var length = Math.Min(4088, data.Length - offset);
             var last = offset + length >= data.Length;
@@ -210,33 +219,18 @@ class TdsSession
         if (type == 0x26)
         {
             reader.ReadByte();
-            var length = reader.ReadByte();
-            var bytes = reader.ReadBytes(length);
-            return length == 0 ? null : length == 8 ? BitConverter.ToInt64(bytes) : length == 4 ? BitConverter.ToInt32(bytes) : length == 2 ? BitConverter.ToInt16(bytes) : bytes[0];
+            var size = reader.ReadByte();
+            var bytes = reader.ReadBytes(size);
+            return size == 0 ? null : size == 8 ? BitConverter.ToInt64(bytes) : size == 4 ? BitConverter.ToInt32(bytes) : size == 2 ? BitConverter.ToInt16(bytes) : bytes[0];
         }
         if (type != 0xE7 && type != 0xA7)
         {
             throw new NotSupportedException("parameter type 0x" + type.ToString("X2"));
         }
         var encoding = type == 0xE7 ? Encoding.Unicode : Encoding.Latin1;
-        var maxLength = reader.ReadUInt16();
-        reader.ReadBytes(5);
-        if (maxLength != 0xFFFF)
-        {
-            var length = reader.ReadUInt16();
-            return length == 0xFFFF ? null : encoding.GetString(reader.ReadBytes(length));
-        }
-        // PLP: a total length, then chunks up to a zero-length one.
-        if (reader.ReadUInt64() == ulong.MaxValue)
-        {
-            return null;
-        }
-        var text = new MemoryStream();
-        for (var chunk = reader.ReadUInt32(); chunk != 0; chunk = reader.ReadUInt32())
-        {
-            text.Write(reader.ReadBytes((int)chunk));
-        }
-        return encoding.GetString(text.ToArray());
+        reader.ReadBytes(2 + 5);
+        var length = reader.ReadUInt16();
+        return length == 0xFFFF ? null : encoding.GetString(reader.ReadBytes(length));
     }
 
     void Run(string sql, List<SqliteParameter> parameters, bool rpc)
