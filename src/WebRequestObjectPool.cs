@@ -19,8 +19,7 @@ namespace Sparrow
         public WebRequestObjectPool()
         {
             // The application-state flag keeps the handler from being added once per constructor
-            // call. Only the application instance that is current at construction gets the
-            // handler.
+            // call. Add attaches it to the other application instances.
             if (HttpContext.Current.Application.Get("WebRequestObjectPool_cleaner") == null)
             {
                 HttpContext.Current.ApplicationInstance.EndRequest += ApplicationInstance_EndRequest;
@@ -32,7 +31,7 @@ namespace Sparrow
         {
             // Disposes every pooled IDisposable, including the CallContext stored here, before the
             // items are emptied.
-            foreach (var item in HttpContext.Current.Items.OfType<IDisposable>())
+            foreach (var item in HttpContext.Current.Items.Values.OfType<IDisposable>())
             {
                 item.Dispose();
             }
@@ -54,6 +53,11 @@ namespace Sparrow
         {
             // Items.Add throws if the name is already present in this request.
             HttpContext.Current.Items.Add(name, value);
+
+            // Each pooled application instance raises its own EndRequest, so the handler is
+            // attached to the one serving this request; removing it first keeps it there once.
+            HttpContext.Current.ApplicationInstance.EndRequest -= ApplicationInstance_EndRequest;
+            HttpContext.Current.ApplicationInstance.EndRequest += ApplicationInstance_EndRequest;
         }
 
         public void Remove(string name)

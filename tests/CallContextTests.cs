@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Web;
 using Xunit;
@@ -83,6 +85,12 @@ namespace Sparrow.Tests
 
                 HttpContext.Current = NewRequest();
                 Assert.NotSame(first, CallContext.Current);
+
+                // This request is served by another application instance; its end disposes its parts.
+                var part = CallContext.Current.Resolve<DisposablePart>();
+                EndRequest(HttpContext.Current.ApplicationInstance);
+                Assert.True(part.Disposed);
+                Assert.Empty(HttpContext.Current.Items);
             }
             finally
             {
@@ -90,6 +98,15 @@ namespace Sparrow.Tests
             }
 
             Assert.Same(perCall, CallContext.Current);
+        }
+
+        // Raises the EndRequest event as the web host would; the event list is Mono's.
+        private static void EndRequest(HttpApplication application)
+        {
+            var key = typeof(HttpApplication).GetField("EndRequestEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var events = (EventHandlerList)typeof(HttpApplication).GetProperty("Events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(application);
+            var handler = (EventHandler)events[key];
+            if (handler != null) handler(application, EventArgs.Empty);
         }
 
         private static HttpContext NewRequest()

@@ -23,9 +23,20 @@ namespace Sparrow.Tests
 
         public int this[int index] { get { return index; } }
 
+        public string this[string key] { get { return key; } }
+
         public string Greet(string who) { return Name + " greets " + who; }
 
         public void Clear() { Name = null; }
+
+        // Overloads, out parameters and generic methods must not stop the metadata from being built.
+        public bool Equals(Sample other) { return other != null && other.Name == Name; }
+
+        public bool TryTwice(out int twice) { twice = Twice; return true; }
+
+        public T Echo<T>(T value) { return value; }
+
+        public string Fail() { throw new System.InvalidOperationException("failed"); }
     }
 
     public class ReflectionTests
@@ -51,6 +62,11 @@ namespace Sparrow.Tests
             Assert.Equal("bob greets cy", metadata.Methods["Greet"].Invoke(sample, "cy"));
             Assert.Null(metadata.Methods["Clear"].Invoke(sample));
             Assert.Null(sample.Name);
+
+            var arguments = new object[1];
+            Assert.Equal(true, metadata.Methods["TryTwice"].Invoke(sample, arguments));
+            Assert.Equal(6, arguments[0]);
+            Assert.NotNull(metadata.Methods["Echo"]);
         }
 
         [Fact]
@@ -65,6 +81,9 @@ namespace Sparrow.Tests
             Assert.Equal("bob", dynamic.Name);
             Assert.Equal(3, dynamic.Count);
             Assert.Equal("bob greets cy", dynamic.Greet("cy"));
+            Assert.Equal("failed", Assert.Throws<System.InvalidOperationException>(() => dynamic.Fail()).Message);
+            dynamic.Name = null;
+            Assert.Null(dynamic.Name);
 
             // Unknown names read as null, are not written, and fail to bind.
             proxy["Missing"] = "x";

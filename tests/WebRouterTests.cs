@@ -60,6 +60,14 @@ namespace Sparrow.Tests
             Assert.True(root.Remove(b));
             Assert.Equal(new[] { "c" }, Names(stored.ChildRouters));
 
+            // A parent set to null stays null, so the router becomes a root.
+            var c = stored.ChildRouters.Single();
+            c.ParentRouter = null;
+            Assert.Equal("1", c.RoutePath);
+            Assert.True(Provider.Update(c));
+            Assert.Empty(stored.ChildRouters);
+            Assert.Contains(c.Id, Provider.RootRouters().Select(i => i.Id));
+
             var module = new WebRouterModule { Name = "tree" };
             Assert.True(a.Add(module));
             Assert.True(a.Add(module));

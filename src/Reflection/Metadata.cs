@@ -58,7 +58,9 @@ namespace Sparrow.Reflection
             // for fields and methods below.
             foreach (var property in Type.GetProperties())
             {
-                collection.Items.Add(property.Name, new PropertyMetadata(property));
+                // Overloaded indexers share a name; the first one GetProperties returns keeps it.
+                if (!collection.Items.ContainsKey(property.Name))
+                    collection.Items.Add(property.Name, new PropertyMetadata(property));
             }
 
             return collection;
@@ -82,7 +84,9 @@ namespace Sparrow.Reflection
 
             foreach (var method in Type.GetMethods())
             {
-                collection.Items.Add(method.Name, new MethodMetadata(method));
+                // Overloads share a name; the first one GetMethods returns keeps it.
+                if (!collection.Items.ContainsKey(method.Name))
+                    collection.Items.Add(method.Name, new MethodMetadata(method));
             }
 
             return collection;

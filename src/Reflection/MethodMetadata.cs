@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 
@@ -7,6 +8,8 @@ namespace Sparrow.Reflection
 {
     /// <summary>
     /// Compiles one delegate per method at construction, so later Invoke calls avoid reflection.
+    /// Generic method definitions and methods with ref or out parameters are invoked through
+    /// reflection, which writes ref and out values back into the parameters array.
     /// </summary>
     public class MethodMetadata : MemberMetadata
     {
@@ -26,6 +29,12 @@ namespace Sparrow.Reflection
             var parameterList = new List<Expression>();
 
             var parameterInfos = methodInfo.GetParameters();
+            if (methodInfo.ContainsGenericParameters || parameterInfos.Any(i => i.ParameterType.IsByRef))
+            {
+                Invoker = methodInfo.Invoke;
+                return;
+            }
+
             for (var i = 0; i < parameterInfos.Length; i++)
             {
                 // Each argument is taken by position and cast to its declared type. A null or

@@ -58,9 +58,9 @@ namespace Sparrow.Reflection
             public override bool TryGetMember(GetMemberBinder binder, out object result)
             {
                 result = this[binder.Name];
-                // A member holding null counts as missing, so the binder raises a binding error
-                // for it.
-                return result != null;
+                // A member holding null is still found; only a missing name fails to bind.
+                return result != null || Instance.Metadata().Properties[binder.Name] != null
+                    || Instance.Metadata().Fields[binder.Name] != null;
             }
 
             public override bool TrySetMember(SetMemberBinder binder, object value)
@@ -73,9 +73,10 @@ namespace Sparrow.Reflection
             public override bool TryInvokeMember(System.Dynamic.InvokeMemberBinder binder, object[] args, out object result)
             {
                 result = null;
+                MethodMetadata mm = null;
                 try
                 {
-                    MethodMetadata mm = Instance.Metadata().Methods[binder.Name];
+                    mm = Instance.Metadata().Methods[binder.Name];
                     if (mm != null)
                     {
                         result = mm.Invoke(this.Instance, args);
@@ -84,10 +85,10 @@ namespace Sparrow.Reflection
 
                     return false;
                 }
-                catch
+                catch when (mm == null)
                 {
-                    // Exceptions from the lookup or from the invoked method become false, so the
-                    // caller sees a binding failure instead of the original exception.
+                    // Exceptions from the lookup become false, so the caller sees a binding
+                    // failure; those from the invoked method reach the caller unchanged.
                     return false;
                 }
             }

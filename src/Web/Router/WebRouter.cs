@@ -11,6 +11,10 @@ namespace Sparrow.Web.Router
     {
         private WebRouter _ParentRouter;
         /// <summary>
+        /// Set once ParentRouter is assigned, so an assigned null is not reloaded from the provider.
+        /// </summary>
+        private bool _ParentRouterSet;
+        /// <summary>
         /// Starts at 1. The setter drops zero and negative values, so Sequence stays positive.
         /// </summary>
         private int _Sequence = 1;
@@ -31,12 +35,14 @@ namespace Sparrow.Web.Router
         {
             get
             {
-                _ParentRouter = _ParentRouter.LazyInit(() => Factory.Proivder.ParentRouter(this));
+                if (!_ParentRouterSet)
+                    _ParentRouter = _ParentRouter.LazyInit(() => Factory.Proivder.ParentRouter(this));
                 return _ParentRouter;
             }
             set
             {
                 _ParentRouter = value;
+                _ParentRouterSet = true;
                 // A new parent changes this router's path, so RoutePath is recomputed at once.
                 Reroute();
             }
@@ -140,7 +146,7 @@ namespace Sparrow.Web.Router
             get
             {
                 if (ParentRouter != null)
-                    return ParentRouter.Url + "/" + Name;
+                    return ParentRouter.Url + "/" + HttpUtility.UrlEncode(Name);
 
                 return Configuration.RootRouter + HttpUtility.UrlEncode(this.Name);
             }

@@ -113,8 +113,8 @@ namespace Sparrow.Web.Router.Providers
             r.Sequence = router.Sequence;
             r.RoutePath = router.RoutePath;
 
-            // A null ParentRouter makes this a root route, so Update also detaches a route whose
-            // caller left the parent unset.
+            // A null ParentRouter makes this a root route. A parent left unset is read from the
+            // store, so it is kept.
             if (router.ParentRouter == null)
             {
                 r.ParentId = null;
@@ -130,8 +130,8 @@ namespace Sparrow.Web.Router.Providers
         }
 
         /// <summary>
-        /// The projections here and below never fill ParentRouter, so a WebRouter read back and
-        /// passed to Update has its ParentId cleared.
+        /// The projections here and below never fill ParentRouter; a WebRouter read back loads
+        /// it from the store on first read, so Update keeps its ParentId.
         /// </summary>
         public IQueryable<WebRouter> Routers()
         {
