@@ -6,16 +6,16 @@ namespace Sparrow.Reflection
 {
     public class ConstructorMetadata : MemberMetadata
     {
-        private ConstructorInfo contructor;
+        private ConstructorInfo constructor;
         
-        public ConstructorMetadata(ConstructorInfo contructor)
+        public ConstructorMetadata(ConstructorInfo constructor)
         {
-            this.contructor = contructor;
+            this.constructor = constructor;
 
             Attributes = new List<AttributeMetadata>();
             // Passing false leaves out inherited attributes, so only those declared on the
             // constructor are kept.
-            foreach (var attribute in contructor.GetCustomAttributes(false))
+            foreach (var attribute in constructor.GetCustomAttributes(false))
             {
                 Attributes.Add(new AttributeMetadata() { Attribute = attribute });
             }

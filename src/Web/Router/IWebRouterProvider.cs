@@ -3,7 +3,7 @@ using System.Linq;
 namespace Sparrow.Web.Router
 {
     /// <summary>
-    /// Stores the router tree; Factory.Proivder finds the one exported under the contract "default".
+    /// Stores the router tree; Factory.Provider finds the one exported under the contract "default".
     /// </summary>
     public interface IWebRouterProvider
     {

@@ -36,7 +36,7 @@ namespace Sparrow.Web.Router
             get
             {
                 if (!_ParentRouterSet)
-                    _ParentRouter = _ParentRouter.LazyInit(() => Factory.Proivder.ParentRouter(this));
+                    _ParentRouter = _ParentRouter.LazyInit(() => Factory.Provider.ParentRouter(this));
                 return _ParentRouter;
             }
             set
@@ -52,7 +52,7 @@ namespace Sparrow.Web.Router
         {
             get
             {
-                return Factory.Proivder.ChildRouters(this);
+                return Factory.Provider.ChildRouters(this);
             }
         }
 
@@ -62,7 +62,7 @@ namespace Sparrow.Web.Router
             {
                 // Roots have no parent, so their siblings are the provider's root list.
                 if (ParentRouter == null)
-                    return Factory.Proivder.RootRouters();
+                    return Factory.Provider.RootRouters();
 
                 return ParentRouter.ChildRouters;
             }
@@ -72,42 +72,42 @@ namespace Sparrow.Web.Router
         {
             get
             {
-                return Factory.Proivder.JumpableRouters(this);
+                return Factory.Provider.JumpableRouters(this);
             }
         }
 
-        public virtual IQueryable<WebRouterModule> Modules { get { return Factory.Proivder.RouterModules(this); } }
+        public virtual IQueryable<WebRouterModule> Modules { get { return Factory.Provider.RouterModules(this); } }
 
         public virtual bool Add(JumpableWebRouter router)
         {
-            return Factory.Proivder.Add(this, router);
+            return Factory.Provider.Add(this, router);
         }
 
         public virtual bool Remove(JumpableWebRouter router)
         {
-            return Factory.Proivder.Remove(this, router);
+            return Factory.Provider.Remove(this, router);
         }
 
         public virtual bool Add(WebRouter router)
         {
             router.ParentRouter = this;
-            return Factory.Proivder.Add(router);
+            return Factory.Provider.Add(router);
         }
 
         public virtual bool Remove(WebRouter router)
         {
             router.ParentRouter = this;
-            return Factory.Proivder.Remove(router);
+            return Factory.Provider.Remove(router);
         }
 
         public virtual bool Add(WebRouterModule action)
         {
-            return Factory.Proivder.AddRouterModule(this, action);
+            return Factory.Provider.AddRouterModule(this, action);
         }
 
         public virtual bool Remove(WebRouterModule action)
         {
-            return Factory.Proivder.RemoveRouterModule(this, action);
+            return Factory.Provider.RemoveRouterModule(this, action);
         }
 
         public virtual string Name { get; set; }

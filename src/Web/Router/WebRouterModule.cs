@@ -13,7 +13,7 @@ namespace Sparrow.Web.Router
         {
             get
             {
-                return Factory.Proivder.Routers(this);
+                return Factory.Provider.Routers(this);
             }
         }
     }
